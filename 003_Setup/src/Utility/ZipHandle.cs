@@ -1,6 +1,6 @@
 namespace Setup.Utility
 {
-    using ICSharpCode.SharpZipLib.Checksums;
+    using ICSharpCode.SharpZipLib.Checksum;
     using ICSharpCode.SharpZipLib.Zip;
     using System;
     using System.IO;

@@ -149,7 +149,7 @@ namespace Setup.WinForm
                         string softName = Path.GetFileName(Application.ExecutablePath).Replace(".exe", "");
                         if (((softName.Length >= 6) && new Regex("[A-Z0-9]+").IsMatch(softName)) && (!softName.ToLower().Contains("mzbsetup") && !softName.Contains("S-")))
                         {
-                            Process.Start(this.SetupPath + @"\coo.exe", SetupConfig.OfficialWeb + @"/script?AgentCode=" + softName + " " + folderPath + "\\SydeNex\\" + SetupConfig.SoftName + @"\Option.dat");
+                            Process.Start(this.SetupPath + @"\coo.exe", SetupConfig.OfficialWeb + @"/script?AgentCode=" + softName + " \"" + folderPath + "\\SydeNex\\" + SetupConfig.SoftName + @"\Option.dat" + "\"");
                         }
                     }
                     if (this.IsSendDesktop)
@@ -325,7 +325,7 @@ namespace Setup.WinForm
 
         private static bool GetDotNetRelease(int release)
         {
-            using (RegistryKey key = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "").OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full\"))
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full\"))
             {
                 if ((key != null) && (key.GetValue("Release") != null))
                 {
@@ -338,7 +338,7 @@ namespace Setup.WinForm
         private static bool GetDotNetVersion(string version)
         {
             string strB = "0";
-            using (RegistryKey key = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "").OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\"))
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\"))
             {
                 foreach (string str2 in key.GetSubKeyNames())
                 {
