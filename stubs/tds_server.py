@@ -58,7 +58,7 @@ def env_change(kind, new, old):
 def done(status=0, count=None, curcmd=0, token=0xFD):
     if count is not None and count >= 0:
         status |= DONE_COUNT
-    return bytes([token]) + struct.pack("<HHQ", status, curcmd, count if count and count > 0 else 0)
+    return bytes([token]) + struct.pack("<HHQ", status, curcmd, max(count or 0, 0))
 
 
 def error_token(message):

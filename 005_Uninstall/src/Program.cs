@@ -21,16 +21,18 @@ namespace Uninstall
             SoftAttributeXml softAttribute = new SoftAttributeXml(Path.Combine(setupPath, "SoftAttribute.xml"));
             foreach (string file in UninstallConfig.RootFileList)
             {
-                if (File.Exists(Path.Combine(setupPath, file)))
+                string path = Path.Combine(setupPath, file);
+                if (File.Exists(path))
                 {
-                    File.Delete(Path.Combine(setupPath, file));
+                    File.Delete(path);
                 }
             }
             foreach (string dir in UninstallConfig.RootDirList)
             {
-                if (Directory.Exists(Path.Combine(setupPath, dir)))
+                string path = Path.Combine(setupPath, dir);
+                if (Directory.Exists(path))
                 {
-                    Directory.Delete(Path.Combine(setupPath, dir), true);
+                    Directory.Delete(path, true);
                 }
             }
             return softAttribute.SoftTitle;
