@@ -8,7 +8,7 @@ namespace Setup
     static class Program
     {
         /// <summary>
-        /// Setup.exe [安装目录]，默认为程序文件夹下的VelmeZa
+        /// Setup.exe [安装目录] [脚本名称 脚本标题 脚本图标地址]，安装目录默认为程序文件夹下的VelmeZa
         /// </summary>
         [STAThread]
         static void Main(string[] args)
@@ -18,7 +18,8 @@ namespace Setup
             {
                 setupPath += Path.DirectorySeparatorChar;
             }
-            Application.Run(new SetupSpeed(setupPath, true, true, null));
+            ScriptInfo si = args.Length > 3 ? new ScriptInfo { ScriptName = args[1], ScriptTitle = args[2], ScriptIcon = args[3] } : null;
+            Application.Run(new SetupSpeed(setupPath, true, true, si));
         }
     }
 }
