@@ -9,11 +9,9 @@ namespace GARTALIN.Client.Core.Empower
     public class ApiObjectBase
     {
         private CoreDat CD;
-        private FileStream AssemblyFS;
         public ApiObjectBase(CoreDat cd, FileStream assemblyfs)
         {
             CD = cd;
-            AssemblyFS = assemblyfs;
         }
 
         /// <summary>
