@@ -21,6 +21,7 @@ namespace VelmeZa.Tests
         public double? Score { get; set; }
         public long? Big { get; set; }
         public Kind? Kind { get; set; }
+        public byte[] Data { get; set; }
     }
 
     public sealed class SqlServerStub : IDisposable
@@ -51,7 +52,7 @@ namespace VelmeZa.Tests
         private string NewTable()
         {
             string table = "T" + Guid.NewGuid().ToString("N");
-            sql.ExecuteNonQuery(server.Connect(), "CREATE TABLE " + table + " (Id INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(50), Age INT, CreateTime DATETIME, Vip BIT, Score FLOAT, Big BIGINT, Kind NVARCHAR(20))");
+            sql.ExecuteNonQuery(server.Connect(), "CREATE TABLE " + table + " (Id INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(50), Age INT, CreateTime DATETIME, Vip BIT, Score FLOAT, Big BIGINT, Kind NVARCHAR(20), Data VARBINARY(8000))");
             return table;
         }
 
@@ -64,6 +65,12 @@ namespace VelmeZa.Tests
             Assert.True(sql.InsertA(server.Connect(), new { Name = "c", Age = 3 }, table, null));
             Assert.True(sql.InsertA(server.Connect(), new { Id = 99, Name = "d" }, table, "Id"));
             Assert.Equal(new long[] { 1, 2, 3, 4 }, sql.ExecuteDataSet(server.Connect(), "SELECT Id FROM " + table + " ORDER BY Id").Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r[0])));
+
+            // A byte[] property is one binary column.
+            Assert.Equal(5, sql.Insert(server.Connect(), new Person { Name = "e", Data = new byte[] { 1, 2, 3 } }, table, "Id"));
+            Assert.Equal(6L, sql.Insert<long>(server.Connect(), new { Data = new byte[] { 4, 5 } }, table, "Id"));
+            Assert.True(sql.InsertA(server.Connect(), new { Id = 7, Data = new byte[] { 6, 7 } }, table, null));
+            Assert.Equal(new[] { new byte[] { 1, 2, 3 }, new byte[] { 4, 5 }, new byte[] { 6, 7 } }, sql.QueryList<Person>(server.Connect(), "SELECT * FROM " + table + " WHERE Id > 4 ORDER BY Id").Select(p => p.Data));
         }
 
         [Fact]
@@ -78,6 +85,11 @@ namespace VelmeZa.Tests
             Assert.Equal("a", person.Name);
             Assert.Equal(2, person.Age);
             Assert.True(person.Vip);
+
+            Assert.True(sql.Update(server.Connect(), new Person { Id = id, Data = new byte[] { 1, 2 } }, table, "Id"));
+            Assert.Equal(new byte[] { 1, 2 }, sql.Query<Person>(server.Connect(), "SELECT * FROM " + table + " WHERE Id = @Id", new { Id = id }).Data);
+            Assert.True(sql.Update(server.Connect(), (object)new { Id = id, Data = new byte[] { 3, 4, 5 } }, table, "Id"));
+            Assert.Equal(new byte[] { 3, 4, 5 }, sql.Query<Person>(server.Connect(), "SELECT * FROM " + table + " WHERE Id = @Id", new { Id = id }).Data);
         }
 
         [Fact]

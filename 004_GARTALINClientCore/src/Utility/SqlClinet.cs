@@ -51,7 +51,7 @@ namespace GARTALIN.Client.Core.Utility
                         {
                             column += "," + property.Name;
                             value += ",@" + property.Name;
-                            if (property.PropertyType.ToString().Contains("[]"))
+                            if (property.PropertyType.ToString().Contains("[]") && property.PropertyType != typeof(byte[]))
                             {
                                 var adptest = (Array)property.GetValue(entity, null);
                                 string item = "";
@@ -60,7 +60,7 @@ namespace GARTALIN.Client.Core.Utility
                                     parameterList.Add(new SqlParameter("@" + property.Name + i, adptest.GetValue(i)));//将数组中变长的每一个小项插入
                                     item += "@" + property.Name + i + ",";
                                 }
-                                column = column.Replace("@" + property.Name, "(" + item.Trim(',') + ")");//把括号符号加进去
+                                value = value.Replace("@" + property.Name, "(" + item.Trim(',') + ")");//把括号符号加进去
                             }
                             else
                             {
@@ -78,11 +78,18 @@ namespace GARTALIN.Client.Core.Utility
                 command.Parameters.AddRange(parameterList.ToArray());
                 // The key returned by OUTPUT is parsed as an int, so the key column must hold a
                 // value that prints as an integer.
-                var result = int.Parse(command.ExecuteScalar().ToString());
-                if (tra == null)
+                int result;
+                try
                 {
-                    connection.Close();
-                    connection.Dispose();
+                    result = int.Parse(command.ExecuteScalar().ToString());
+                }
+                finally
+                {
+                    if (tra == null)
+                    {
+                        connection.Close();
+                        connection.Dispose();
+                    }
                 }
                 return result;
             }
@@ -118,7 +125,7 @@ namespace GARTALIN.Client.Core.Utility
                         {
                             column += "," + property.Name;
                             value += ",@" + property.Name;
-                            if (property.PropertyType.ToString().Contains("[]"))
+                            if (property.PropertyType.ToString().Contains("[]") && property.PropertyType != typeof(byte[]))
                             {
                                 var adptest = (Array)property.GetValue(entity, null);
                                 string item = "";
@@ -127,7 +134,7 @@ namespace GARTALIN.Client.Core.Utility
                                     parameterList.Add(new SqlParameter("@" + property.Name + i, adptest.GetValue(i)));//将数组中变长的每一个小项插入
                                     item += "@" + property.Name + i + ",";
                                 }
-                                column = column.Replace("@" + property.Name, "(" + item.Trim(',') + ")");//把括号符号加进去
+                                value = value.Replace("@" + property.Name, "(" + item.Trim(',') + ")");//把括号符号加进去
                             }
                             else
                             {
@@ -141,11 +148,18 @@ namespace GARTALIN.Client.Core.Utility
                 command.CommandText = "INSERT INTO " + Table + "(" + column.Trim(',') + ")  output inserted." + OnlyField + " VALUES(" + value.Trim(',') + ")";
                 command.Transaction = tra;
                 command.Parameters.AddRange(parameterList.ToArray());
-                var result = command.ExecuteScalar().ToString();
-                if (tra == null)
+                string result;
+                try
                 {
-                    connection.Close();
-                    connection.Dispose();
+                    result = command.ExecuteScalar().ToString();
+                }
+                finally
+                {
+                    if (tra == null)
+                    {
+                        connection.Close();
+                        connection.Dispose();
+                    }
                 }
                 // The new key comes back as text and is converted to T. For example, an identity
                 // value of 42 becomes "42" and then 42 as an int, a long or a string.
@@ -180,7 +194,7 @@ namespace GARTALIN.Client.Core.Utility
                         {
                             column += "," + property.Name;
                             value += ",@" + property.Name;
-                            if (property.PropertyType.ToString().Contains("[]"))
+                            if (property.PropertyType.ToString().Contains("[]") && property.PropertyType != typeof(byte[]))
                             {
                                 var adptest = (Array)property.GetValue(entity, null);
                                 string item = "";
@@ -189,7 +203,7 @@ namespace GARTALIN.Client.Core.Utility
                                     parameterList.Add(new SqlParameter("@" + property.Name + i, adptest.GetValue(i)));//将数组中变长的每一个小项插入
                                     item += "@" + property.Name + i + ",";
                                 }
-                                column = column.Replace("@" + property.Name, "(" + item.Trim(',') + ")");//把括号符号加进去
+                                value = value.Replace("@" + property.Name, "(" + item.Trim(',') + ")");//把括号符号加进去
                             }
                             else
                             {
@@ -205,11 +219,18 @@ namespace GARTALIN.Client.Core.Utility
                 command.CommandText = "INSERT INTO " + Table + "(" + column.Trim(',') + ")  VALUES(" + value.Trim(',') + ")";
                 command.Transaction = tra;
                 command.Parameters.AddRange(parameterList.ToArray());
-                var result = command.ExecuteNonQuery();
-                if (tra == null)
+                int result;
+                try
                 {
-                    connection.Close();
-                    connection.Dispose();
+                    result = command.ExecuteNonQuery();
+                }
+                finally
+                {
+                    if (tra == null)
+                    {
+                        connection.Close();
+                        connection.Dispose();
+                    }
                 }
                 // True when at least one row was inserted.
                 return result > 0;
@@ -247,7 +268,7 @@ namespace GARTALIN.Client.Core.Utility
 
                     if (itemValue != null)
                     {
-                        if (property.PropertyType.ToString().Contains("[]"))
+                        if (property.PropertyType.ToString().Contains("[]") && property.PropertyType != typeof(byte[]))
                         {
                             var adptest = (Array)property.GetValue(entity, null);
                             string item = "";
@@ -271,11 +292,18 @@ namespace GARTALIN.Client.Core.Utility
                 command.CommandText = sqlText + sqlValue.Trim(',') + " WHERE " + OnlyField + "=@" + OnlyField;
                 command.Transaction = tra;
                 command.Parameters.AddRange(parameterList.ToArray());
-                var result = command.ExecuteNonQuery() > 0;
-                if (tra == null)
+                bool result;
+                try
                 {
-                    connection.Close();
-                    connection.Dispose();
+                    result = command.ExecuteNonQuery() > 0;
+                }
+                finally
+                {
+                    if (tra == null)
+                    {
+                        connection.Close();
+                        connection.Dispose();
+                    }
                 }
                 return result;
             }
@@ -306,7 +334,7 @@ namespace GARTALIN.Client.Core.Utility
                     }
                     if (itemValue != null)
                     {
-                        if (property.PropertyType.ToString().Contains("[]"))
+                        if (property.PropertyType.ToString().Contains("[]") && property.PropertyType != typeof(byte[]))
                         {
                             var adptest = (Array)property.GetValue(entity, null);
                             string item = "";
@@ -329,11 +357,18 @@ namespace GARTALIN.Client.Core.Utility
                 command.CommandText = sqlText + sqlValue.Trim(',') + " WHERE " + OnlyField + "=@" + OnlyField;
                 command.Transaction = tra;
                 command.Parameters.AddRange(parameterList.ToArray());
-                var result = command.ExecuteNonQuery() > 0;
-                if (tra == null)
+                bool result;
+                try
                 {
-                    connection.Close();
-                    connection.Dispose();
+                    result = command.ExecuteNonQuery() > 0;
+                }
+                finally
+                {
+                    if (tra == null)
+                    {
+                        connection.Close();
+                        connection.Dispose();
+                    }
                 }
                 return result;
             }
@@ -398,18 +433,24 @@ namespace GARTALIN.Client.Core.Utility
                 using (SqlDataAdapter adapter = new SqlDataAdapter(command))
                 {
                     DataSet dataSet = new DataSet();
-                    adapter.Fill(dataSet);
+                    try
+                    {
+                        adapter.Fill(dataSet);
+                    }
+                    finally
+                    {
+                        if (tra == null)
+                        {
+                            connection.Close();
+                            connection.Dispose();
+                        }
+                    }
                     List<T> resulttab = null;
                     // Tables[0] assumes the command returned at least one result set. With no rows
                     // the result is null rather than an empty list.
                     if (dataSet.Tables != null && dataSet.Tables[0].Rows.Count > 0)
                     {
                         resulttab = DataSetToList<T>(dataSet, 0);
-                    }
-                    if (tra == null)
-                    {
-                        connection.Close();
-                        connection.Dispose();
                     }
                     return resulttab;
                 }
@@ -465,7 +506,18 @@ namespace GARTALIN.Client.Core.Utility
                 {
 
                     DataSet dataSet = new DataSet();
-                    adapter.Fill(dataSet);
+                    try
+                    {
+                        adapter.Fill(dataSet);
+                    }
+                    finally
+                    {
+                        if (tra == null)
+                        {
+                            connection.Close();
+                            connection.Dispose();
+                        }
+                    }
                     List<Object> resultList = new List<object>();
                     if (dataSet.Tables != null && dataSet.Tables[0].Rows.Count > 0)
                     {
@@ -483,11 +535,6 @@ namespace GARTALIN.Client.Core.Utility
                             resultList.Add(resultdic);
                         }
 
-                    }
-                    if (tra == null)
-                    {
-                        connection.Close();
-                        connection.Dispose();
                     }
                     // With no rows the result is null, not an empty list.
                     return dataSet.Tables[0].Rows.Count > 0 ? resultList : null;
@@ -548,7 +595,18 @@ namespace GARTALIN.Client.Core.Utility
                 using (SqlDataAdapter adapter = new SqlDataAdapter(command))
                 {
                     DataSet dataSet = new DataSet();
-                    adapter.Fill(dataSet);
+                    try
+                    {
+                        adapter.Fill(dataSet);
+                    }
+                    finally
+                    {
+                        if (tra == null)
+                        {
+                            connection.Close();
+                            connection.Dispose();
+                        }
+                    }
                     if (dataSet != null && dataSet.Tables.Count > 0 && dataSet.Tables[0].Rows.Count > 0)
                     {
                         foreach (System.Reflection.PropertyInfo propertyInfo in typeof(T).GetProperties())
@@ -571,11 +629,6 @@ namespace GARTALIN.Client.Core.Utility
 
                             }
                         }
-                    }
-                    if (tra == null)
-                    {
-                        connection.Close();
-                        connection.Dispose();
                     }
                     // With no rows the result is null, not an empty object.
                     return (dataSet != null && dataSet.Tables.Count > 0 && dataSet.Tables[0].Rows.Count > 0) ? m : default(T);
@@ -630,7 +683,18 @@ namespace GARTALIN.Client.Core.Utility
                 using (SqlDataAdapter adapter = new SqlDataAdapter(command))
                 {
                     DataSet dataSet = new DataSet();
-                    adapter.Fill(dataSet);
+                    try
+                    {
+                        adapter.Fill(dataSet);
+                    }
+                    finally
+                    {
+                        if (tra == null)
+                        {
+                            connection.Close();
+                            connection.Dispose();
+                        }
+                    }
                     IDictionary<string, object> result = new ExpandoObject();
                     // Only the first row is copied, and any further rows are ignored.
                     if (dataSet.Tables != null && dataSet.Tables[0].Rows.Count > 0)
@@ -640,11 +704,6 @@ namespace GARTALIN.Client.Core.Utility
 
                             result[column.ColumnName] = dataSet.Tables[0].Rows[0][column.ColumnName];
                         }
-                    }
-                    if (tra == null)
-                    {
-                        connection.Close();
-                        connection.Dispose();
                     }
                     // With no rows the result is null instead of an empty record.
                     return dataSet.Tables[0].Rows.Count > 0 ? result : null;
@@ -696,11 +755,17 @@ namespace GARTALIN.Client.Core.Utility
                 using (SqlDataAdapter adapter = new SqlDataAdapter(command))
                 {
                     DataSet dataSet = new DataSet();
-                    adapter.Fill(dataSet);
-                    if (tra == null)
+                    try
                     {
-                        connection.Close();
-                        connection.Dispose();
+                        adapter.Fill(dataSet);
+                    }
+                    finally
+                    {
+                        if (tra == null)
+                        {
+                            connection.Close();
+                            connection.Dispose();
+                        }
                     }
                     // The whole DataSet is returned, including every result set the batch
                     // produced.
@@ -749,11 +814,18 @@ namespace GARTALIN.Client.Core.Utility
                 command.Transaction = tra;
                 command.CommandType = comType;
                 command.Parameters.AddRange(parameterList.ToArray());
-                var result = command.ExecuteNonQuery();
-                if (tra == null)
+                int result;
+                try
                 {
-                    connection.Close();
-                    connection.Dispose();
+                    result = command.ExecuteNonQuery();
+                }
+                finally
+                {
+                    if (tra == null)
+                    {
+                        connection.Close();
+                        connection.Dispose();
+                    }
                 }
                 // The count of affected rows as SQL Server reports it. With SET NOCOUNT ON this is
                 // -1.
@@ -809,11 +881,18 @@ namespace GARTALIN.Client.Core.Utility
                 command.Transaction = tra;
                 command.CommandType = comType;
                 command.Parameters.AddRange(parameterList.ToArray());
-                var result = command.ExecuteScalar();
-                if (tra == null)
+                object result;
+                try
                 {
-                    connection.Close();
-                    connection.Dispose();
+                    result = command.ExecuteScalar();
+                }
+                finally
+                {
+                    if (tra == null)
+                    {
+                        connection.Close();
+                        connection.Dispose();
+                    }
                 }
                 // Null when there are no rows, DBNull when the first column holds NULL.
                 return result;
@@ -858,11 +937,18 @@ namespace GARTALIN.Client.Core.Utility
                 command.Transaction = tra;
                 command.CommandType = comType;
                 command.Parameters.AddRange(parameterList.ToArray());
-                var result = command.ExecuteScalar();
-                if (tra == null)
+                object result;
+                try
                 {
-                    connection.Close();
-                    connection.Dispose();
+                    result = command.ExecuteScalar();
+                }
+                finally
+                {
+                    if (tra == null)
+                    {
+                        connection.Close();
+                        connection.Dispose();
+                    }
                 }
                 // The scalar is cast directly, not converted. An int column read as long fails,
                 // and a NULL result or no row only works for reference or nullable T.
