@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using ICSharpCode.SharpZipLib.Zip;
@@ -50,11 +49,16 @@ namespace VelmeZa.Tests
             string dir = NewFolder();
             try
             {
-                SetupSpeed form = new SetupSpeed(dir, true, false, null);
-                typeof(SetupSpeed).GetMethod("SetupSpeed_Load", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
-                Thread install = (Thread)typeof(SetupSpeed).GetField("THR", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                install.IsBackground = true;
-                Assert.True(install.Join(TimeSpan.FromMinutes(2)), "the install did not finish");
+                // The window runs as Setup's start runs it; a control touched off its thread throws.
+                Thread window = new Thread(() =>
+                {
+                    SetupSpeed form = new SetupSpeed(dir, true, false, null);
+                    System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = true;
+                    System.Windows.Forms.Application.Run(form);
+                }) { IsBackground = true };
+                window.SetApartmentState(ApartmentState.STA);
+                window.Start();
+                Assert.True(window.Join(TimeSpan.FromMinutes(2)), "the install did not finish");
             }
             finally
             {

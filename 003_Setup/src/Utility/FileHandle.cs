@@ -11,11 +11,13 @@ namespace Setup.Utility
         {
             if (System.IO.File.Exists(filePath))
             {
-                FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate);
-                BinaryFormatter deFormatter = new BinaryFormatter();
-                object GameRecordObj = deFormatter.Deserialize(fs);
-                fs.Close();
-                return GameRecordObj;
+                using (FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate))
+                {
+                    BinaryFormatter deFormatter = new BinaryFormatter();
+                    object GameRecordObj = deFormatter.Deserialize(fs);
+                    fs.Close();
+                    return GameRecordObj;
+                }
             }
             else
                 return null;

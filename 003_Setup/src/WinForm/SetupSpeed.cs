@@ -39,7 +39,6 @@ namespace Setup.WinForm
 
         public SetupSpeed(string setuppath, bool issenddesktop, bool isstartapp, ScriptInfo si)
         {
-            Control.CheckForIllegalCrossThreadCalls = false;
             SetupPath = setuppath;
             IsStartApp = isstartapp;
             IsSendDesktop = issenddesktop;
@@ -74,7 +73,7 @@ namespace Setup.WinForm
                 string str3;
                 try
                 {
-                    this.progressBar1.Maximum = 100;
+                    this.Invoke(new Action(() => this.progressBar1.Maximum = 100));
                     string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                     if (Directory.Exists(folderPath + @"\SydeNex\VelmeZa"))
                     {
@@ -82,11 +81,11 @@ namespace Setup.WinForm
                     }
                     if (!SetupSpeed.GetDotNetVersion("4.0") || !SetupSpeed.GetDotNetRelease(0x60636))
                     {
-                        this.label3.Text = this.label3.Text.Insert(0, "下载.net4.6.2" + "\r\n");
+                        this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "下载.net4.6.2" + "\r\n")));
                         HttpWeb web = new HttpWeb();
                         web.DownSpeedHandle += new EventHandler<HttpWeb.DownSpeedHandleEventArgs>(this.HW_FrameworkDown_DownSpeedHandle);
-                        web.DownFile("https://download.microsoft.com/download/C/3/A/C3A5200B-D33C-47E9-9D70-2F7C65DAAD94/NDP46-KB3045557-x86-x64-AllOS-ENU.exe", this.SetupPath + "NetSetup.exe", 0x1000, SecurityProtocolType.Tls);
-                        this.label3.Text = this.label3.Text.Insert(0, "安装.net4.6.2(可能需要等待10几分钟)" + "\r\n");
+                        web.DownFile("https://download.microsoft.com/download/F/9/4/F942F07D-F26F-4F30-B4E3-EBD54FABA377/NDP462-KB3151800-x86-x64-AllOS-ENU.exe", this.SetupPath + "NetSetup.exe", 0x1000, SecurityProtocolType.Tls12);
+                        this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "安装.net4.6.2(可能需要等待10几分钟)" + "\r\n")));
                         Process process = new Process();
                         process.StartInfo.FileName = this.SetupPath + "NetSetup.exe";
                         process.StartInfo.Arguments = "/q /norestart";
@@ -94,6 +93,10 @@ namespace Setup.WinForm
                         while (!process.HasExited)
                         {
                             Thread.Sleep(0x3e8);
+                        }
+                        if (process.ExitCode != 0 && process.ExitCode != 3010)
+                        {
+                            throw new Exception("安装.net4.6.2失败：" + process.ExitCode);
                         }
                         this.sValue = 40;
                         this.totalNum -= 40;
@@ -108,7 +111,7 @@ namespace Setup.WinForm
                     this.DeleteSqliteSurplusFile();
                     if (!Directory.Exists(folderPath + @"\SydeNex\" + str2) || (Directory.GetFiles(folderPath + @"\SydeNex\" + str2).Length < 20))
                     {
-                        this.label3.Text = this.label3.Text.Insert(0, "下载" + str2 + "\r\n");
+                        this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "下载" + str2 + "\r\n")));
                         if (!Directory.Exists(folderPath + @"\SydeNex\" + str2))
                         {
                             Directory.CreateDirectory(folderPath + @"\SydeNex\" + str2);
@@ -116,10 +119,10 @@ namespace Setup.WinForm
                         HttpWeb web2 = new HttpWeb();
                         web2.DownSpeedHandle += new EventHandler<HttpWeb.DownSpeedHandleEventArgs>(this.HW_CefDown_DownSpeedHandle);
                         string str4 = folderPath + @"\SydeNex\" + str2 + @"\" + str2 + ".zip";
-                        web2.DownFile("https://downloads.example/" + str2 + ".zip", str4, 0x1000, SecurityProtocolType.Tls);
-                        this.label3.Text = this.label3.Text.Insert(0, "释放" + str2 + "\r\n");
+                        web2.DownFile("https://downloads.example/" + str2 + ".zip", str4, 0x1000, SecurityProtocolType.Tls12);
+                        this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "释放" + str2 + "\r\n")));
                         new ZipHandle().UnZip(str4, folderPath + @"\SydeNex\" + str2);
-                        this.label3.Text = this.label3.Text.Insert(0, "安装" + str3 + "\r\n");
+                        this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "安装" + str3 + "\r\n")));
                         Process process2 = new Process();
                         process2.StartInfo.FileName = folderPath + @"\SydeNex\" + str2 + @"\" + str3 + ".exe";
                         process2.StartInfo.Arguments = "/q /norestart";
@@ -139,7 +142,7 @@ namespace Setup.WinForm
                             this.sValue += 50;
                         }
                     }
-                    this.label3.Text = this.label3.Text.Insert(0, "释放VelmeZa" + "\r\n");
+                    this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "释放VelmeZa" + "\r\n")));
                     File.WriteAllBytes(this.SetupPath + "VelmeZa3.0.zip", Resources.SC);
                     ZipHandle handle = new ZipHandle();
                     handle.UnZipProcess += new EventHandler<ZipHandle.UnZipProcessEvent>(this.GALNENEXUnZip_UnZipProcess);
@@ -172,10 +175,13 @@ namespace Setup.WinForm
                         }
                     }
                     this.WriteRegedit();
-                    this.label1.Text = "安装进度：100.00%";
-                    this.progressBar1.Value = 100;
+                    this.Invoke(new Action(() =>
+                    {
+                        this.label1.Text = "安装进度：100.00%";
+                        this.progressBar1.Value = 100;
+                    }));
                     new SoftAttributeXml(this.SetupPath + @"\SoftAttribute.xml") { OfficialWeb = SetupConfig.OfficialWeb, SoftTitle = SetupConfig.SoftTitle, SoftName = SetupConfig.SoftName, SoftVersion = SetupConfig.SoftVersion, SoftGuid = "00000000-0000-0000-0000-000000000000" }.SaveUpdateXml();
-                    this.label3.Text = this.label3.Text.Insert(0, "安装完成" + "\r\n");
+                    this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "安装完成" + "\r\n")));
                     File.Delete(this.SetupPath + "VelmeZa3.0.zip");
                     if (this.IsFirstSetup && MessageBox.Show("安装已完成，计算机需要重新启动，是否重启计算机？", "询问", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     {
@@ -202,13 +208,13 @@ namespace Setup.WinForm
                         {
                         }
                     }
-                    this.Close();
+                    this.Invoke(new Action(this.Close));
                 }
                 catch (Exception exception)
                 {
                     MessageBox.Show("安装失败：" + exception.ToString(), "错误", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     Process.Start(SetupConfig.OfficialWeb + "?setuperror=" + this.UrlEncode(exception.Message));
-                    this.Close();
+                    this.Invoke(new Action(this.Close));
                 }
             });
             this.THR.Start();
@@ -297,7 +303,7 @@ namespace Setup.WinForm
             StringBuilder dSchar = new StringBuilder();
             foreach (byte num in Encoding.UTF8.GetBytes(str))
             {
-                dSchar.Append("%" + Convert.ToString(num, 0x10));
+                dSchar.Append("%" + num.ToString("x2"));
             }
             return dSchar.ToString();
         }
@@ -305,22 +311,31 @@ namespace Setup.WinForm
         private void HW_CefDown_DownSpeedHandle(object sender, HttpWeb.DownSpeedHandleEventArgs e)
         {
             double num = (((double) e.AlreadyDownLength) / ((double) e.TotalDownLength)) * 50.0;
-            this.label1.Text = "安装进度：" + (this.sValue + num).ToString("0.00") + "%";
-            this.progressBar1.Value = this.sValue + ((int) num);
+            this.Invoke(new Action(() =>
+            {
+                this.label1.Text = "安装进度：" + (this.sValue + num).ToString("0.00") + "%";
+                this.progressBar1.Value = this.sValue + ((int) num);
+            }));
         }
 
         private void GALNENEXUnZip_UnZipProcess(object sender, ZipHandle.UnZipProcessEvent e)
         {
             double num = (((double) e.UnZipLength) / ((double) e.TotalLength)) * this.totalNum;
-            this.label1.Text = "安装进度：" + (this.sValue + num).ToString("0.00") + "%";
-            this.progressBar1.Value = this.sValue + ((int) num);
+            this.Invoke(new Action(() =>
+            {
+                this.label1.Text = "安装进度：" + (this.sValue + num).ToString("0.00") + "%";
+                this.progressBar1.Value = this.sValue + ((int) num);
+            }));
         }
 
         private void HW_FrameworkDown_DownSpeedHandle(object sender, HttpWeb.DownSpeedHandleEventArgs e)
         {
             double num = (((double) e.AlreadyDownLength) / ((double) e.TotalDownLength)) * 40.0;
-            this.label1.Text = "安装进度：" + (this.sValue + num).ToString("0.00") + "%";
-            this.progressBar1.Value = this.sValue + ((int) num);
+            this.Invoke(new Action(() =>
+            {
+                this.label1.Text = "安装进度：" + (this.sValue + num).ToString("0.00") + "%";
+                this.progressBar1.Value = this.sValue + ((int) num);
+            }));
         }
 
         private static bool GetDotNetRelease(int release)
@@ -344,20 +359,25 @@ namespace Setup.WinForm
                 {
                     if (str2.StartsWith("v"))
                     {
-                        RegistryKey key2 = key.OpenSubKey(str2);
-                        string strA = (string) key2.GetValue("Version", "");
-                        if (string.Compare(strA, strB) > 0)
+                        using (RegistryKey key2 = key.OpenSubKey(str2))
                         {
-                            strB = strA;
-                        }
-                        if (strA == "")
-                        {
-                            foreach (string str4 in key2.GetSubKeyNames())
+                            string strA = (string) key2.GetValue("Version", "");
+                            if (string.Compare(strA, strB) > 0)
                             {
-                                strA = (string) key2.OpenSubKey(str4).GetValue("Version", "");
-                                if (string.Compare(strA, strB) > 0)
+                                strB = strA;
+                            }
+                            if (strA == "")
+                            {
+                                foreach (string str4 in key2.GetSubKeyNames())
                                 {
-                                    strB = strA;
+                                    using (RegistryKey key3 = key2.OpenSubKey(str4))
+                                    {
+                                        strA = (string) key3.GetValue("Version", "");
+                                    }
+                                    if (string.Compare(strA, strB) > 0)
+                                    {
+                                        strB = strA;
+                                    }
                                 }
                             }
                         }
