@@ -13,11 +13,13 @@ namespace CreateOptionObject
         {
             if (File.Exists(filePath))
             {
-                FileStream fsopen = new FileStream(filePath, FileMode.OpenOrCreate);
-                BinaryFormatter bf = new BinaryFormatter();
-                object OpenOption = bf.Deserialize(fsopen);
-                fsopen.Close();
-                return OpenOption;
+                using (FileStream fsopen = new FileStream(filePath, FileMode.OpenOrCreate))
+                {
+                    BinaryFormatter bf = new BinaryFormatter();
+                    object OpenOption = bf.Deserialize(fsopen);
+                    fsopen.Close();
+                    return OpenOption;
+                }
             }
             return null;
         }

@@ -9,7 +9,7 @@ namespace CreateOptionObject
         {
             try
             {
-                if (args != null && args.Length != 0)
+                if (args != null && args.Length > 1)
                 {
                     Console.Write("开始创建对象");
                     string dirName = Path.GetDirectoryName(args[1]);
