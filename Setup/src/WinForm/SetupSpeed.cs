@@ -63,14 +63,12 @@ namespace Setup.WinForm
         private void label2_MouseDown(object sender, MouseEventArgs e)
         {
             ReleaseCapture();
-            SendMessage((int) Handle, 161, 2, 0);
+            SendMessage((int) Handle, WM_NCLBUTTONDOWN, HTCAPTION, 0);
         }
 
         private void SetupSpeed_Load(object sender, EventArgs e)
         {
             this.THR = new Thread(delegate () {
-                string str2;
-                string str3;
                 try
                 {
                     this.Invoke(new Action(() => this.progressBar1.Maximum = 100));
@@ -79,12 +77,12 @@ namespace Setup.WinForm
                     {
                         this.IsFirstSetup = false;
                     }
-                    if (!SetupSpeed.GetDotNetVersion("4.0") || !SetupSpeed.GetDotNetRelease(0x60636))
+                    if (!SetupSpeed.GetDotNetVersion("4.0") || !SetupSpeed.GetDotNetRelease(394806))
                     {
                         this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "下载.net4.6.2" + "\r\n")));
                         HttpWeb web = new HttpWeb();
                         web.DownSpeedHandle += new EventHandler<HttpWeb.DownSpeedHandleEventArgs>(this.HW_FrameworkDown_DownSpeedHandle);
-                        web.DownFile("https://download.microsoft.com/download/F/9/4/F942F07D-F26F-4F30-B4E3-EBD54FABA377/NDP462-KB3151800-x86-x64-AllOS-ENU.exe", this.SetupPath + "NetSetup.exe", 0x1000, SecurityProtocolType.Tls12);
+                        web.DownFile("https://download.microsoft.com/download/F/9/4/F942F07D-F26F-4F30-B4E3-EBD54FABA377/NDP462-KB3151800-x86-x64-AllOS-ENU.exe", this.SetupPath + "NetSetup.exe", 4096, SecurityProtocolType.Tls12);
                         this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "安装.net4.6.2(可能需要等待10几分钟)" + "\r\n")));
                         Process process = new Process();
                         process.StartInfo.FileName = this.SetupPath + "NetSetup.exe";
@@ -92,7 +90,7 @@ namespace Setup.WinForm
                         process.Start();
                         while (!process.HasExited)
                         {
-                            Thread.Sleep(0x3e8);
+                            Thread.Sleep(1000);
                         }
                         if (process.ExitCode != 0 && process.ExitCode != 3010)
                         {
@@ -101,35 +99,35 @@ namespace Setup.WinForm
                         this.sValue = 40;
                         this.totalNum -= 40;
                     }
-                    str2 = "CefSharp89.0.170.0";
-                    str3 = "vc_redist.x86";
-                    if (this.PlateFormRunMode == 0x40)
+                    string cefName = "CefSharp89.0.170.0";
+                    string vcRedistName = "vc_redist.x86";
+                    if (this.PlatformRunMode == 64)
                     {
-                        str2 = "CefSharp86.0.241.0";
-                        str3 = "vc_redist.x64";
+                        cefName = "CefSharp86.0.241.0";
+                        vcRedistName = "vc_redist.x64";
                     }
                     this.DeleteSqliteSurplusFile();
-                    if (!Directory.Exists(folderPath + @"\SydeNex\" + str2) || (Directory.GetFiles(folderPath + @"\SydeNex\" + str2).Length < 20))
+                    if (!Directory.Exists(folderPath + @"\SydeNex\" + cefName) || (Directory.GetFiles(folderPath + @"\SydeNex\" + cefName).Length < 20))
                     {
-                        this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "下载" + str2 + "\r\n")));
-                        if (!Directory.Exists(folderPath + @"\SydeNex\" + str2))
+                        this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "下载" + cefName + "\r\n")));
+                        if (!Directory.Exists(folderPath + @"\SydeNex\" + cefName))
                         {
-                            Directory.CreateDirectory(folderPath + @"\SydeNex\" + str2);
+                            Directory.CreateDirectory(folderPath + @"\SydeNex\" + cefName);
                         }
-                        HttpWeb web2 = new HttpWeb();
-                        web2.DownSpeedHandle += new EventHandler<HttpWeb.DownSpeedHandleEventArgs>(this.HW_CefDown_DownSpeedHandle);
-                        string str4 = folderPath + @"\SydeNex\" + str2 + @"\" + str2 + ".zip";
-                        web2.DownFile("https://downloads.example/" + str2 + ".zip", str4, 0x1000, SecurityProtocolType.Tls12);
-                        this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "释放" + str2 + "\r\n")));
-                        new ZipHandle().UnZip(str4, folderPath + @"\SydeNex\" + str2);
-                        this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "安装" + str3 + "\r\n")));
-                        Process process2 = new Process();
-                        process2.StartInfo.FileName = folderPath + @"\SydeNex\" + str2 + @"\" + str3 + ".exe";
-                        process2.StartInfo.Arguments = "/q /norestart";
-                        process2.Start();
-                        while (!process2.HasExited)
+                        HttpWeb cefWeb = new HttpWeb();
+                        cefWeb.DownSpeedHandle += new EventHandler<HttpWeb.DownSpeedHandleEventArgs>(this.HW_CefDown_DownSpeedHandle);
+                        string cefZipFile = folderPath + @"\SydeNex\" + cefName + @"\" + cefName + ".zip";
+                        cefWeb.DownFile("https://downloads.example/" + cefName + ".zip", cefZipFile, 4096, SecurityProtocolType.Tls12);
+                        this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "释放" + cefName + "\r\n")));
+                        new ZipHandle().UnZip(cefZipFile, folderPath + @"\SydeNex\" + cefName);
+                        this.Invoke(new Action(() => this.label3.Text = this.label3.Text.Insert(0, "安装" + vcRedistName + "\r\n")));
+                        Process vcRedistProcess = new Process();
+                        vcRedistProcess.StartInfo.FileName = folderPath + @"\SydeNex\" + cefName + @"\" + vcRedistName + ".exe";
+                        vcRedistProcess.StartInfo.Arguments = "/q /norestart";
+                        vcRedistProcess.Start();
+                        while (!vcRedistProcess.HasExited)
                         {
-                            Thread.Sleep(0x3e8);
+                            Thread.Sleep(1000);
                         }
                         if (this.sValue == 0)
                         {
@@ -191,18 +189,18 @@ namespace Setup.WinForm
                     {
                         try
                         {
-                            Process process3 = new Process();
+                            Process appProcess = new Process();
                             if (this.SI != null)
                             {
-                                process3.StartInfo.FileName = Path.Combine(this.SetupPath, SetupConfig.SoftName + ".exe");
-                                process3.StartInfo.Arguments = "script:" + this.SI.ScriptName + " -n -n";
+                                appProcess.StartInfo.FileName = Path.Combine(this.SetupPath, SetupConfig.SoftName + ".exe");
+                                appProcess.StartInfo.Arguments = "script:" + this.SI.ScriptName + " -n -n";
                             }
                             else
                             {
-                                process3.StartInfo.FileName = Path.Combine(this.SetupPath, SetupConfig.SoftName + ".exe");
+                                appProcess.StartInfo.FileName = Path.Combine(this.SetupPath, SetupConfig.SoftName + ".exe");
                             }
-                            process3.StartInfo.WorkingDirectory = this.SetupPath;
-                            process3.Start();
+                            appProcess.StartInfo.WorkingDirectory = this.SetupPath;
+                            appProcess.Start();
                         }
                         catch
                         {
@@ -238,15 +236,15 @@ namespace Setup.WinForm
             }
         }
 
-        public virtual int PlateFormRunMode
+        public virtual int PlatformRunMode
         {
             get
             {
                 if (IntPtr.Size == 8)
                 {
-                    return 0x40;
+                    return 64;
                 }
-                return 0x20;
+                return 32;
             }
         }
 
@@ -300,17 +298,17 @@ namespace Setup.WinForm
 
         public string UrlEncode(string str)
         {
-            StringBuilder dSchar = new StringBuilder();
-            foreach (byte num in Encoding.UTF8.GetBytes(str))
+            StringBuilder encoded = new StringBuilder();
+            foreach (byte b in Encoding.UTF8.GetBytes(str))
             {
-                dSchar.Append("%" + num.ToString("x2"));
+                encoded.Append("%" + b.ToString("x2"));
             }
-            return dSchar.ToString();
+            return encoded.ToString();
         }
 
         private void HW_CefDown_DownSpeedHandle(object sender, HttpWeb.DownSpeedHandleEventArgs e)
         {
-            double num = (((double) e.AlreadyDownLength) / ((double) e.TotalDownLength)) * 50.0;
+            double num = (double) e.AlreadyDownLength / e.TotalDownLength * 50.0;
             this.Invoke(new Action(() =>
             {
                 this.label1.Text = "安装进度：" + (this.sValue + num).ToString("0.00") + "%";
@@ -320,7 +318,7 @@ namespace Setup.WinForm
 
         private void GALNENEXUnZip_UnZipProcess(object sender, ZipHandle.UnZipProcessEvent e)
         {
-            double num = (((double) e.UnZipLength) / ((double) e.TotalLength)) * this.totalNum;
+            double num = (double) e.UnZipLength / e.TotalLength * this.totalNum;
             this.Invoke(new Action(() =>
             {
                 this.label1.Text = "安装进度：" + (this.sValue + num).ToString("0.00") + "%";
@@ -330,7 +328,7 @@ namespace Setup.WinForm
 
         private void HW_FrameworkDown_DownSpeedHandle(object sender, HttpWeb.DownSpeedHandleEventArgs e)
         {
-            double num = (((double) e.AlreadyDownLength) / ((double) e.TotalDownLength)) * 40.0;
+            double num = (double) e.AlreadyDownLength / e.TotalDownLength * 40.0;
             this.Invoke(new Action(() =>
             {
                 this.label1.Text = "安装进度：" + (this.sValue + num).ToString("0.00") + "%";
@@ -352,31 +350,31 @@ namespace Setup.WinForm
 
         private static bool GetDotNetVersion(string version)
         {
-            string strB = "0";
+            string newest = "0";
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\"))
             {
-                foreach (string str2 in key.GetSubKeyNames())
+                foreach (string versionName in key.GetSubKeyNames())
                 {
-                    if (str2.StartsWith("v"))
+                    if (versionName.StartsWith("v"))
                     {
-                        using (RegistryKey key2 = key.OpenSubKey(str2))
+                        using (RegistryKey versionKey = key.OpenSubKey(versionName))
                         {
-                            string strA = (string) key2.GetValue("Version", "");
-                            if (string.Compare(strA, strB) > 0)
+                            string found = (string) versionKey.GetValue("Version", "");
+                            if (string.Compare(found, newest) > 0)
                             {
-                                strB = strA;
+                                newest = found;
                             }
-                            if (strA == "")
+                            if (found == "")
                             {
-                                foreach (string str4 in key2.GetSubKeyNames())
+                                foreach (string childName in versionKey.GetSubKeyNames())
                                 {
-                                    using (RegistryKey key3 = key2.OpenSubKey(str4))
+                                    using (RegistryKey childKey = versionKey.OpenSubKey(childName))
                                     {
-                                        strA = (string) key3.GetValue("Version", "");
+                                        found = (string) childKey.GetValue("Version", "");
                                     }
-                                    if (string.Compare(strA, strB) > 0)
+                                    if (string.Compare(found, newest) > 0)
                                     {
-                                        strB = strA;
+                                        newest = found;
                                     }
                                 }
                             }
@@ -384,7 +382,7 @@ namespace Setup.WinForm
                     }
                 }
             }
-            return (string.Compare(strB, version) > 0);
+            return (string.Compare(newest, version) > 0);
         }
 
         public static Icon ConvertToIcon(Image image, bool nullTonull = false)
@@ -399,28 +397,28 @@ namespace Setup.WinForm
                     }
                     throw new ArgumentNullException("image");
                 }
-                using (MemoryStream stream = new MemoryStream())
+                using (MemoryStream pngStream = new MemoryStream())
                 {
-                    using (MemoryStream stream2 = new MemoryStream())
+                    using (MemoryStream iconStream = new MemoryStream())
                     {
-                        image.Save(stream, ImageFormat.Png);
-                        using (BinaryWriter writer2 = new BinaryWriter(stream2))
+                        image.Save(pngStream, ImageFormat.Png);
+                        using (BinaryWriter writer = new BinaryWriter(iconStream))
                         {
-                            writer2.Write((short) 0);
-                            writer2.Write((short) 1);
-                            writer2.Write((short) 1);
-                            writer2.Write((byte) image.Width);
-                            writer2.Write((byte) image.Height);
-                            writer2.Write((byte) 0);
-                            writer2.Write((byte) 0);
-                            writer2.Write((short) 0);
-                            writer2.Write((short) 0x20);
-                            writer2.Write((int) stream.Length);
-                            writer2.Write(0x16);
-                            writer2.Write(stream.ToArray());
-                            writer2.Flush();
-                            writer2.Seek(0, SeekOrigin.Begin);
-                            return new Icon(stream2);
+                            writer.Write((short) 0);
+                            writer.Write((short) 1);
+                            writer.Write((short) 1);
+                            writer.Write((byte) image.Width);
+                            writer.Write((byte) image.Height);
+                            writer.Write((byte) 0);
+                            writer.Write((byte) 0);
+                            writer.Write((short) 0);
+                            writer.Write((short) 0x20);
+                            writer.Write((int) pngStream.Length);
+                            writer.Write(0x16);
+                            writer.Write(pngStream.ToArray());
+                            writer.Flush();
+                            writer.Seek(0, SeekOrigin.Begin);
+                            return new Icon(iconStream);
                         }
                     }
                 }
