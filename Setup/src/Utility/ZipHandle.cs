@@ -7,10 +7,6 @@ namespace Setup.Utility
 
     public class ZipHandle
     {
-        public ZipHandle()
-        {
-        }
-
         /// <summary>
         /// Reads the whole file into memory and writes it as a single entry named by the file name
         /// alone, with no folder part.
@@ -22,7 +18,7 @@ namespace Setup.Utility
                 throw new FileNotFoundException("指定要压缩的文件: " + FileToZip + " 不存在!");
             }
             FileStream baseInputStream = null;
-            ZipOutputStream stream2 = null;
+            ZipOutputStream zipStream = null;
             ZipEntry entry = null;
             bool flag = true;
             try
@@ -32,11 +28,11 @@ namespace Setup.Utility
                 baseInputStream.Read(buffer, 0, buffer.Length);
                 baseInputStream.Close();
                 baseInputStream = File.Create(ZipedFile);
-                stream2 = new ZipOutputStream(baseInputStream);
+                zipStream = new ZipOutputStream(baseInputStream);
                 entry = new ZipEntry(Path.GetFileName(FileToZip));
-                stream2.PutNextEntry(entry);
-                stream2.SetLevel(level);
-                stream2.Write(buffer, 0, buffer.Length);
+                zipStream.PutNextEntry(entry);
+                zipStream.SetLevel(level);
+                zipStream.Write(buffer, 0, buffer.Length);
                 return flag;
             }
             catch
@@ -49,12 +45,12 @@ namespace Setup.Utility
                 {
                     entry = null;
                 }
-                if (stream2 != null)
+                if (zipStream != null)
                 {
                     // Finish writes the archive's central directory, and it must run before the
                     // underlying file stream is closed.
-                    stream2.Finish();
-                    stream2.Close();
+                    zipStream.Finish();
+                    zipStream.Close();
                 }
                 if (baseInputStream != null)
                 {
@@ -71,7 +67,7 @@ namespace Setup.Utility
         /// Entry names start with the folder's own name, so zipping C:\data\App gives names that
         /// begin with App. A missing folder returns false without creating the zip.
         /// </summary>
-        private bool ZipFileDictory(string FolderToZip, string ZipedFile, int level)
+        private bool ZipFileDirectory(string FolderToZip, string ZipedFile, int level)
         {
             if (!Directory.Exists(FolderToZip))
             {
@@ -79,13 +75,13 @@ namespace Setup.Utility
             }
             ZipOutputStream stream = new ZipOutputStream(File.Create(ZipedFile));
             stream.SetLevel(level);
-            bool flag = this.ZipFileDictory(FolderToZip, stream, "");
+            bool flag = this.ZipFileDirectory(FolderToZip, stream, "");
             stream.Finish();
             stream.Close();
             return flag;
         }
 
-        private bool ZipFileDictory(string FolderToZip, ZipOutputStream s, string ParentFolderName)
+        private bool ZipFileDirectory(string FolderToZip, ZipOutputStream s, string ParentFolderName)
         {
             bool flag = true;
             ZipEntry entry = null;
@@ -98,13 +94,13 @@ namespace Setup.Utility
                 entry = new ZipEntry(Path.Combine(ParentFolderName, Path.GetFileName(FolderToZip) + "/"));
                 s.PutNextEntry(entry);
                 s.Flush();
-                foreach (string str in Directory.GetFiles(FolderToZip))
+                foreach (string file in Directory.GetFiles(FolderToZip))
                 {
-                    stream = File.OpenRead(str);
+                    stream = File.OpenRead(file);
                     byte[] buffer = new byte[stream.Length];
                     stream.Read(buffer, 0, buffer.Length);
                     // CRC and size are set before PutNextEntry so the entry header carries them.
-                    entry = new ZipEntry(Path.Combine(ParentFolderName, Path.GetFileName(FolderToZip) + "/" + Path.GetFileName(str)));
+                    entry = new ZipEntry(Path.Combine(ParentFolderName, Path.GetFileName(FolderToZip) + "/" + Path.GetFileName(file)));
                     entry.DateTime = DateTime.Now;
                     entry.Size = stream.Length;
                     stream.Close();
@@ -135,9 +131,9 @@ namespace Setup.Utility
             }
             // Subfolders are zipped after this folder's files and even when writing a file here
             // failed. The first subfolder that fails returns false at once.
-            foreach (string str2 in Directory.GetDirectories(FolderToZip))
+            foreach (string folder in Directory.GetDirectories(FolderToZip))
             {
-                if (!this.ZipFileDictory(str2, s, Path.Combine(ParentFolderName, Path.GetFileName(FolderToZip))))
+                if (!this.ZipFileDirectory(folder, s, Path.Combine(ParentFolderName, Path.GetFileName(FolderToZip))))
                 {
                     return false;
                 }
@@ -155,7 +151,7 @@ namespace Setup.Utility
         {
             if (Directory.Exists(FileToZip))
             {
-                return this.ZipFileDictory(FileToZip, ZipedFile, level);
+                return this.ZipFileDirectory(FileToZip, ZipedFile, level);
             }
             return (File.Exists(FileToZip) && this.ZipFile(FileToZip, ZipedFile, level));
         }
@@ -176,7 +172,7 @@ namespace Setup.Utility
                 }
                 ZipInputStream stream = null;
                 ZipEntry entry = null;
-                FileStream stream2 = null;
+                FileStream fileStream = null;
                 try
                 {
                     FileStream baseInputStream = File.OpenRead(FileToUpZip);
@@ -186,7 +182,6 @@ namespace Setup.Utility
                     string root = GetFolderRoot(ZipedFolder);
                     while ((entry = stream.GetNextEntry()) != null)
                     {
-                        UnZipProcessEvent e;
                         if (entry.Name == string.Empty)
                         {
                             continue;
@@ -203,9 +198,9 @@ namespace Setup.Utility
                         // throws.
                         if (!(path.EndsWith("/") || path.EndsWith(@"\")))
                         {
-                            stream2 = File.Create(path);
-                            int count = 0x800;
-                            byte[] buffer = new byte[0x800];
+                            fileStream = File.Create(path);
+                            int count;
+                            byte[] buffer = new byte[2048];
                             while (true)
                             {
                                 count = stream.Read(buffer, 0, buffer.Length);
@@ -213,21 +208,21 @@ namespace Setup.Utility
                                 {
                                     break;
                                 }
-                                num += (long) (((double) entry.CompressedSize / (double) stream.Length) * count);
-                                stream2.Write(buffer, 0, count);
+                                num += (long) ((double) entry.CompressedSize / stream.Length * count);
+                                fileStream.Write(buffer, 0, count);
                                 // Progress is raised once per 2048-byte chunk. TotalLength is the
                                 // archive file's size.
                                 if (this.UnZipProcess != null)
                                 {
-                                    e = new UnZipProcessEvent();
+                                    UnZipProcessEvent e = new UnZipProcessEvent();
                                     e.FileName = path;
                                     e.TotalLength = length;
                                     e.UnZipLength = num;
                                     this.UnZipProcess(this, e);
                                 }
                             }
-                            stream2.Close();
-                            stream2 = null;
+                            fileStream.Close();
+                            fileStream = null;
                             continue;
                         }
                         Directory.CreateDirectory(path);
@@ -235,10 +230,10 @@ namespace Setup.Utility
                 }
                 finally
                 {
-                    if (stream2 != null)
+                    if (fileStream != null)
                     {
-                        stream2.Close();
-                        stream2 = null;
+                        fileStream.Close();
+                        fileStream = null;
                     }
                     if (entry != null)
                     {
