@@ -40,8 +40,6 @@ namespace GARTALIN.Client.Core.Utility
                 PropertyInfo[] infos = type.GetProperties();
                 foreach (PropertyInfo property in infos)
                 {
-                    var name = property.Name;
-                    var key = property.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
                     object itemValue = property.GetValue(entity, null);
                     if (itemValue != null)
                     {
@@ -116,8 +114,6 @@ namespace GARTALIN.Client.Core.Utility
                 PropertyInfo[] infos = type.GetProperties();
                 foreach (PropertyInfo property in infos)
                 {
-                    var name = property.Name;
-                    var key = property.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
                     object itemValue = property.GetValue(entity, null);
                     if (itemValue != null)
                     {
@@ -179,8 +175,6 @@ namespace GARTALIN.Client.Core.Utility
                 PropertyInfo[] infos = type.GetProperties();
                 foreach (PropertyInfo property in infos)
                 {
-                    var name = property.Name;
-                    var key = property.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
                     object itemValue = property.GetValue(entity, null);
                     if (itemValue != null)
                     {
@@ -251,7 +245,6 @@ namespace GARTALIN.Client.Core.Utility
                 PropertyInfo[] infos = type.GetProperties();
                 foreach (PropertyInfo property in infos)
                 {
-                    var name = property.Name;
                     object itemValue = property.GetValue(entity, null);
                     // Null properties are skipped, so this never sets a column to NULL. Only the
                     // non-null values are written.
@@ -323,7 +316,6 @@ namespace GARTALIN.Client.Core.Utility
                 PropertyInfo[] infos = type.GetProperties();
                 foreach (PropertyInfo property in infos)
                 {
-                    var name = property.Name;
                     object itemValue = property.GetValue(entity, null);
                     if (itemValue != null)
                     {
@@ -392,8 +384,6 @@ namespace GARTALIN.Client.Core.Utility
                 {
                     foreach (var property in sqlPara.GetType().GetProperties())
                     {
-                        var name = property.Name;
-                        var key = property.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
                         var itemValue = property.GetValue(sqlPara, null);
                         // Null properties add no parameter. A placeholder for a null property
                         // stays in the SQL without a value bound to it.
@@ -474,8 +464,6 @@ namespace GARTALIN.Client.Core.Utility
                 {
                     foreach (var property in sqlPara.GetType().GetProperties())
                     {
-                        var name = property.Name;
-                        var key = property.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
                         var itemValue = property.GetValue(sqlPara, null);
                         if (itemValue != null)
                         {
@@ -564,8 +552,6 @@ namespace GARTALIN.Client.Core.Utility
                 {
                     foreach (var property in sqlPara.GetType().GetProperties())
                     {
-                        var name = property.Name;
-                        var key = property.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
                         var itemValue = property.GetValue(sqlPara, null);
                         if (itemValue != null)
                         {
@@ -652,8 +638,6 @@ namespace GARTALIN.Client.Core.Utility
                 {
                     foreach (var property in sqlPara.GetType().GetProperties())
                     {
-                        var name = property.Name;
-                        var key = property.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
                         var itemValue = property.GetValue(sqlPara, null);
                         if (itemValue != null)
                         {
@@ -721,8 +705,6 @@ namespace GARTALIN.Client.Core.Utility
                 {
                     foreach (var property in sqlPara.GetType().GetProperties())
                     {
-                        var name = property.Name;
-                        var key = property.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
                         object itemValue = property.GetValue(sqlPara, null);
                         if (itemValue != null)
                         {
@@ -784,9 +766,6 @@ namespace GARTALIN.Client.Core.Utility
                 {
                     foreach (var property in sqlPara.GetType().GetProperties())
                     {
-                        var name = property.Name;
-                        var key = property.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
-
                         var itemValue = property.GetValue(sqlPara, null);
                         if (itemValue != null)
                         {
@@ -852,8 +831,6 @@ namespace GARTALIN.Client.Core.Utility
                 {
                     foreach (var property in sqlPara.GetType().GetProperties())
                     {
-                        var name = property.Name;
-                        var key = property.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
                         var itemValue = property.GetValue(sqlPara, null);
                         if (itemValue != null)
                         {
@@ -908,8 +885,6 @@ namespace GARTALIN.Client.Core.Utility
                 {
                     foreach (var property in sqlPara.GetType().GetProperties())
                     {
-                        var name = property.Name;
-                        var key = property.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
                         var itemValue = property.GetValue(sqlPara, null);
                         if (itemValue != null)
                         {
