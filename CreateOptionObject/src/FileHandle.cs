@@ -16,9 +16,7 @@ namespace CreateOptionObject
                 using (FileStream fsopen = new FileStream(filePath, FileMode.OpenOrCreate))
                 {
                     BinaryFormatter bf = new BinaryFormatter();
-                    object OpenOption = bf.Deserialize(fsopen);
-                    fsopen.Close();
-                    return OpenOption;
+                    return bf.Deserialize(fsopen);
                 }
             }
             return null;

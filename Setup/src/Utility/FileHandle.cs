@@ -9,14 +9,12 @@ namespace Setup.Utility
     {
         public object DeserializeObject(string filePath)
         {
-            if (System.IO.File.Exists(filePath))
+            if (File.Exists(filePath))
             {
                 using (FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate))
                 {
                     BinaryFormatter deFormatter = new BinaryFormatter();
-                    object GameRecordObj = deFormatter.Deserialize(fs);
-                    fs.Close();
-                    return GameRecordObj;
+                    return deFormatter.Deserialize(fs);
                 }
             }
             else
@@ -32,11 +30,11 @@ namespace Setup.Utility
         public string GetAssemblyFSMD5(FileStream AssemblyFS)//計算FILE資料流編碼值
         {
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
-            byte[] s = md5.ComputeHash(AssemblyFS);
+            byte[] hash = md5.ComputeHash(AssemblyFS);
             StringBuilder stringBuilder = new StringBuilder();
-            for (int i = 0; i < s.Length; i++)
+            for (int i = 0; i < hash.Length; i++)
             {
-                stringBuilder.Append(s[i].ToString("x2"));
+                stringBuilder.Append(hash[i].ToString("x2"));
             }
             return stringBuilder.ToString();
         }

@@ -39,7 +39,7 @@ namespace Setup.Utility
                 // Every public property is written under its own name, so an existing file needs a
                 // matching child element for each one. All properties must be non-null, because
                 // ToString is called on each value.
-                foreach (System.Reflection.PropertyInfo info in base.GetType().GetProperties())
+                foreach (System.Reflection.PropertyInfo info in GetType().GetProperties())
                 {
                     node[info.Name].InnerText = info.GetValue(this, null).ToString();
                 }
@@ -49,17 +49,17 @@ namespace Setup.Utility
             {
                 // With no file yet, a UTF-8 document is built with one root element holding one
                 // child per property.
-                XmlDocument document2 = new XmlDocument();
-                document2.AppendChild(document2.CreateXmlDeclaration("1.0", "UTF-8", null));
-                XmlElement newChild = document2.CreateElement("root");
-                foreach (System.Reflection.PropertyInfo info2 in base.GetType().GetProperties())
+                XmlDocument document = new XmlDocument();
+                document.AppendChild(document.CreateXmlDeclaration("1.0", "UTF-8", null));
+                XmlElement root = document.CreateElement("root");
+                foreach (System.Reflection.PropertyInfo info in GetType().GetProperties())
                 {
-                    XmlElement element2 = document2.CreateElement(info2.Name);
-                    element2.InnerText = info2.GetValue(this, null).ToString();
-                    newChild.AppendChild(element2);
+                    XmlElement element = document.CreateElement(info.Name);
+                    element.InnerText = info.GetValue(this, null).ToString();
+                    root.AppendChild(element);
                 }
-                document2.AppendChild(newChild);
-                document2.Save(this.XMLFile);
+                document.AppendChild(root);
+                document.Save(this.XMLFile);
             }
         }
 
