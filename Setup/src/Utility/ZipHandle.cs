@@ -160,33 +160,33 @@ namespace Setup.Utility
         /// A missing archive returns without any error. Other failures propagate, but the finally
         /// block still closes the streams.
         /// </summary>
-        public void UnZip(string FileToUpZip, string ZipedFolder)
+        public void UnZip(string FileToUnZip, string TargetFolder)
         {
-            if (File.Exists(FileToUpZip))
+            if (File.Exists(FileToUnZip))
             {
                 // The target may contain environment variables such as %TEMP%.
-                ZipedFolder = Environment.ExpandEnvironmentVariables(ZipedFolder);
-                if (!Directory.Exists(ZipedFolder))
+                TargetFolder = Environment.ExpandEnvironmentVariables(TargetFolder);
+                if (!Directory.Exists(TargetFolder))
                 {
-                    Directory.CreateDirectory(ZipedFolder);
+                    Directory.CreateDirectory(TargetFolder);
                 }
                 ZipInputStream stream = null;
                 ZipEntry entry = null;
                 FileStream fileStream = null;
                 try
                 {
-                    FileStream baseInputStream = File.OpenRead(FileToUpZip);
+                    FileStream baseInputStream = File.OpenRead(FileToUnZip);
                     stream = new ZipInputStream(baseInputStream);
                     long num = 0L;
                     long length = baseInputStream.Length;
-                    string root = GetFolderRoot(ZipedFolder);
+                    string root = GetFolderRoot(TargetFolder);
                     while ((entry = stream.GetNextEntry()) != null)
                     {
                         if (entry.Name == string.Empty)
                         {
                             continue;
                         }
-                        string path = Path.Combine(ZipedFolder, entry.Name);
+                        string path = Path.Combine(TargetFolder, entry.Name);
                         // Entries whose full path falls outside the target folder, through ".." or
                         // an absolute name, are skipped.
                         if (!Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase))
