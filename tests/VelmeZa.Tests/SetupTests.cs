@@ -50,9 +50,13 @@ namespace VelmeZa.Tests
             try
             {
                 // The window runs as Setup's start runs it; a control touched off its thread throws.
+                // Mono raises Load while the shown window's handle is still being made, before it
+                // records the window's thread, and an Invoke then runs on the caller's thread; so
+                // the handle is made before the window is shown.
                 Thread window = new Thread(() =>
                 {
                     SetupSpeed form = new SetupSpeed(dir, true, false, null);
+                    IntPtr handle = form.Handle;
                     System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = true;
                     System.Windows.Forms.Application.Run(form);
                 }) { IsBackground = true };
